@@ -818,7 +818,7 @@ namespace CubeTube {
     public void CollideWithCollectable(GameCollectable _gameCollectable) {
 
       switch (_gameCollectable.type_) {
-        case GameCollectable.Type.Coin: {
+        case GameCollectable.Type.COINS: {
             GameSave.AddCoins(_gameCollectable.amount_);
             GameSave.Instance.EventAddCoins(_gameCollectable.amount_); // event
 

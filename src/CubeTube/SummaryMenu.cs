@@ -23,7 +23,7 @@ public class SummaryMenu : MonoBehaviour
 	private const int THIRD_SALE_AMOUNT = 15;
 
 	[HideInInspector]
-	public MainMenu.MenuCubeSkin cubeSkin_ = null;
+	public MainMenu.MenuCubeSkin cubeSkin_;
 	public PosInUiSpace positionSkinScript_;
 
 	private int previousScore_ = -1;
@@ -118,8 +118,7 @@ public class SummaryMenu : MonoBehaviour
 
 	public void ShowingMenu(float _progress)
 	{
-		// This dereferences cubeSkin_, so it must be assigned before the first call; only the
-		// object it holds may be null.
+		// cubeSkin_ is a struct, always there; only the object it holds may be null.
 		if(cubeSkin_.gameObject_ != null)
 		{
 			InitButtonRectTransform();

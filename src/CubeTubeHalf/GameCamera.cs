@@ -1,4 +1,5 @@
 using UnityEngine;
+using CubeTube;
 
 namespace CubeTubeHalf
 {

@@ -1,0 +1,36 @@
+using UnityEngine;
+
+namespace CubeTube
+{
+	/// <summary>
+	/// Picks the terrain config of the optimize level (saved, 0 by default) for the race's terrain.
+	/// </summary>
+	public class GameOptimization : MonoBehaviour
+	{
+		private const string OPTIMIZE_LEVEL_KEY = "OptimizeLevel";
+
+		private static GameOptimization instance_;
+
+		public GameTerrainConfig[] gameTerrainConfigs_;		// One per level.
+
+		void Awake()
+		{
+			instance_ = this;
+		}
+
+		//*******************************************************************************************
+		// Give the race's terrain the config of the current level.
+		public static void Initialization()
+		{
+			MenuFlow.Instance.gameRace_.gameTerrain_.gameTerrainConfig_ = instance_.gameTerrainConfigs_[PlayerPrefs.GetInt(OPTIMIZE_LEVEL_KEY, 0)];
+		}
+
+		//*******************************************************************************************
+		// Save the level and apply it at once.
+		public static void ForceOptimizeLevel(int _level)
+		{
+			PlayerPrefs.SetInt(OPTIMIZE_LEVEL_KEY, _level);
+			Initialization();
+		}
+	}
+}
