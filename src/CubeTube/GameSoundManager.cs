@@ -12,14 +12,20 @@ namespace CubeTube
 	{
 		private HashSet<int> preloadedSkinIds_ = new HashSet<int>();
 
+		/// <summary>
+		/// Kept from OnEnable, so OnDisable at teardown doesn't make a new GameSave.
+		/// </summary>
+		private GameSave gameSave_;
+
 		private void OnEnable()
 		{
-			GameSave.Instance.AddSetSoundOnListener(EventSetSoundOn);
+			gameSave_ = GameSave.Instance;
+			gameSave_.AddSetSoundOnListener(EventSetSoundOn);
 		}
 
 		private void OnDisable()
 		{
-			GameSave.Instance.RemoveSetSoundOnListener(EventSetSoundOn);
+			gameSave_.RemoveSetSoundOnListener(EventSetSoundOn);
 		}
 
 		private void Start()

@@ -1,6 +1,5 @@
 // Stands in for the maker's device SDK: ads, in-app purchases, leaderboards, analytics, native dialog, back key.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using SolvaVo.Collections;
@@ -26,6 +25,7 @@ public class MassPack : Singleton<MassPack>
 	HashSet<string> paidProducts_ = new HashSet<string>();
 	List<string> restoredProducts_ = new List<string>();
 	string currentProduct_;
+	List<(float time_, Action action_)> nextFrame_ = new List<(float time_, Action action_)>();
 	List<Action> backButtonListeners_ = new List<Action>();
 	bool dialogOpen_;
 	Action dialogOk_;
@@ -37,10 +37,18 @@ public class MassPack : Singleton<MassPack>
 	}
 
 	/// <summary>
-	/// The back key cancels an open native dialog, else calls the back button listeners.
+	/// Runs the answers queued in an earlier frame. The back key cancels an open native dialog, else
+	/// calls the back button listeners.
 	/// </summary>
 	void Update()
 	{
+		float time = Time.time;
+		List<(float time_, Action action_)> due = nextFrame_.FindAll(_entry => _entry.time_ < time);
+		nextFrame_.RemoveAll(_entry => _entry.time_ < time);
+		foreach ((float time_, Action action_) entry in due)
+		{
+			entry.action_();
+		}
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			if (dialogOpen_)
@@ -58,17 +66,11 @@ public class MassPack : Singleton<MassPack>
 	}
 
 	/// <summary>
-	/// Runs _action on the next frame, as an SDK answers.
+	/// Runs _action in Update of the next frame (the first with a later Time.time), as an SDK answers.
 	/// </summary>
 	internal static void NextFrame(Action _action)
 	{
-		Instance.StartCoroutine(NextFrameRoutine(_action));
-	}
-
-	static IEnumerator NextFrameRoutine(Action _action)
-	{
-		yield return null;
-		_action();
+		Instance.nextFrame_.Add((Time.time, _action));
 	}
 
 	//*******************************************************************************************

@@ -28,7 +28,6 @@ public static class MassPackShare
 	{
 		if (screenshotTaken_)
 		{
-			Directory.CreateDirectory(Application.persistentDataPath);
 			File.WriteAllBytes(Path.Combine(Application.persistentDataPath, _fileName), new byte[0]);
 		}
 	}

@@ -48,6 +48,7 @@ namespace UnityEngine
 		/// </summary>
 		public static void RunFrame(float _deltaTime)
 		{
+			Engine.frame_++;
 			Time.deltaTime = _deltaTime;
 			Time.smoothDeltaTime = _deltaTime;
 			Time.time += _deltaTime;

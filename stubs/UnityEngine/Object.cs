@@ -213,6 +213,7 @@ namespace UnityEngine
 	{
 		internal IEnumerator routine_;
 		internal bool done_;
+		internal int frame_;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -221,7 +222,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator _routine)
 		{
-			Coroutine coroutine = new Coroutine { routine_ = _routine };
+			Coroutine coroutine = new Coroutine { routine_ = _routine, frame_ = -1 };
 			coroutines_.Add(coroutine);
 			Engine.StepCoroutine(this, coroutine);
 			return coroutine;
@@ -279,6 +280,7 @@ namespace UnityEngine
 		internal static List<GameObject> gameObjects_ = new List<GameObject>();
 		internal static List<Component> components_ = new List<Component>();
 		internal static List<Invocation> invokes_ = new List<Invocation>();
+		internal static int frame_;
 		static Dictionary<(Type, string), MethodInfo> messages_ = new Dictionary<(Type, string), MethodInfo>();
 
 		static MethodInfo FindMessage(Type _type, string _name)
@@ -419,6 +421,11 @@ namespace UnityEngine
 
 		internal static void StepCoroutine(MonoBehaviour _owner, Coroutine _coroutine)
 		{
+			if (_coroutine.frame_ == frame_)
+			{
+				return;
+			}
+			_coroutine.frame_ = frame_;
 			object current = _coroutine.routine_.Current;
 			if (current is WWW www && !www.isDone || current is Coroutine inner && !inner.done_)
 			{
