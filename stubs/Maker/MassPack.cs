@@ -184,13 +184,13 @@ public class MassPack : Singleton<MassPack>
 	}
 
 	/// <summary>
-	/// Verifies the last bought or the active restored product.
+	/// Verifies the last bought or the active restored product with the game's server (online only).
 	/// </summary>
 	public static void ServerVerifyIapPurchase(Action<string> _success, Action<string, int, string> _error)
 	{
 		MassPack instance = Instance;
 		string id = instance.currentProduct_;
-		if (instance.paidProducts_.Contains(id))
+		if (instance.paidProducts_.Contains(id) && IsInternetConnection())
 		{
 			NextFrame(() => _success(id));
 		}
