@@ -414,7 +414,7 @@ public class Scene
 		}
 		foreach (Button button in root_.GetComponentsInChildren<Button>())
 		{
-			string label = button.GetComponentsInChildren<Text>()[0].text;
+			string label = string.Join(" ", Array.ConvertAll(button.GetComponentsInChildren<Text>(), _text => _text.text)).Trim();
 			state.AppendLine("button " + button.name + (label.Length > 0 ? " [" + label + "]" : "") + (button.interactable ? "" : " (disabled)"));
 		}
 		if (popupMenu_.gameObject.activeSelf)

@@ -755,8 +755,10 @@ namespace CubeTube {
 
               if (positionInRing_.x >= 360.0f) {
                 positionInRing_.x -= 360.0f;
+                endSwipeAngle_ -= 360.0f;
               } else if (positionInRing_.x < 0.0f) {
                 positionInRing_.x += 360.0f;
+                endSwipeAngle_ += 360.0f;
               }
             } else if (moveRightSpeed_ > 0.0f) {// right
               if (positionInRing_.x > endSwipeAngle_) {
@@ -767,8 +769,10 @@ namespace CubeTube {
 
               if (positionInRing_.x >= 360.0f) {
                 positionInRing_.x -= 360.0f;
+                endSwipeAngle_ -= 360.0f;
               } else if (positionInRing_.x < 0.0f) {
                 positionInRing_.x += 360.0f;
+                endSwipeAngle_ += 360.0f;
               }
             }
             break;
