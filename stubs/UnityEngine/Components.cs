@@ -115,7 +115,6 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		public Color color { get; set; } = Color.white;
 	}
 
 	public class Mesh : Object

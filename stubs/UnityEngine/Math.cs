@@ -14,8 +14,6 @@ namespace UnityEngine
 			y = _y;
 		}
 
-		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-
 		public float this[int _index]
 		{
 			get { return _index == 0 ? x : _index == 1 ? y : throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
@@ -269,19 +267,12 @@ namespace UnityEngine
 		public const float Rad2Deg = 180f / PI;
 
 		public static float Abs(float _f) { return Math.Abs(_f); }
-		public static int Abs(int _i) { return Math.Abs(_i); }
 		public static float Min(float _a, float _b) { return Math.Min(_a, _b); }
-		public static float Max(float _a, float _b) { return Math.Max(_a, _b); }
-		public static int Min(int _a, int _b) { return Math.Min(_a, _b); }
-		public static int Max(int _a, int _b) { return Math.Max(_a, _b); }
 		public static float Clamp(float _value, float _min, float _max) { return _value < _min ? _min : _value > _max ? _max : _value; }
-		public static int Clamp(int _value, int _min, int _max) { return _value < _min ? _min : _value > _max ? _max : _value; }
 		public static float Clamp01(float _value) { return Clamp(_value, 0f, 1f); }
 		public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp01(_t); }
 		public static float Cos(float _f) { return (float)Math.Cos(_f); }
 		public static float Sin(float _f) { return (float)Math.Sin(_f); }
-		public static float Sqrt(float _f) { return (float)Math.Sqrt(_f); }
-		public static float Atan2(float _y, float _x) { return (float)Math.Atan2(_y, _x); }
 		public static int RoundToInt(float _f) { return (int)Math.Round(_f); }
 
 		public static float SmoothStep(float _from, float _to, float _t)

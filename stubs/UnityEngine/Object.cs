@@ -60,23 +60,6 @@ namespace UnityEngine
 			return (T)map[_original];
 		}
 
-		public static void Destroy(Object _object)
-		{
-			if (_object is GameObject gameObject)
-			{
-				Engine.DestroyGameObject(gameObject);
-			}
-			else if (_object is Component component && !component.destroyed_)
-			{
-				Engine.DestroyComponent(component);
-				component.gameObject.components_.Remove(component);
-			}
-			else if (!ReferenceEquals(_object, null))
-			{
-				_object.destroyed_ = true;
-			}
-		}
-
 		public static T FindObjectOfType<T>() where T : Object
 		{
 			foreach (Component component in Engine.components_.ToArray())
@@ -228,16 +211,6 @@ namespace UnityEngine
 			return coroutine;
 		}
 
-		public void StopAllCoroutines()
-		{
-			coroutines_.Clear();
-		}
-
-		public void Invoke(string _methodName, float _time)
-		{
-			Engine.invokes_.Add(new Engine.Invocation { owner_ = this, method_ = _methodName, time_ = Time.time + _time, rate_ = -1f });
-		}
-
 		public void InvokeRepeating(string _methodName, float _time, float _repeatRate)
 		{
 			Engine.invokes_.Add(new Engine.Invocation { owner_ = this, method_ = _methodName, time_ = Time.time + _time, rate_ = _repeatRate });
@@ -247,20 +220,10 @@ namespace UnityEngine
 		{
 			Engine.invokes_.RemoveAll(_invoke => _invoke.owner_ == this && _invoke.method_ == _methodName);
 		}
-
-		public bool IsInvoking(string _methodName)
-		{
-			return Engine.invokes_.Exists(_invoke => _invoke.owner_ == this && _invoke.method_ == _methodName);
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public class HideInInspector : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute
 	{
 	}
 
@@ -491,8 +454,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Copies what Unity serializes: public and [SerializeField] fields of game scripts, all fields of
-		/// engine components.
+		/// Copies what Unity serializes: public fields of game scripts, all fields of engine components.
 		/// </summary>
 		internal static void CopyFields(Component _from, Component _to, Dictionary<Object, Object> _map)
 		{
@@ -501,7 +463,7 @@ namespace UnityEngine
 				bool engineType = type.Assembly == typeof(Engine).Assembly;
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (engineType || (field.IsPublic && !field.IsNotSerialized) || field.IsDefined(typeof(SerializeField), false))
+					if (engineType || (field.IsPublic && !field.IsNotSerialized))
 					{
 						field.SetValue(_to, CopyValue(field.GetValue(_from), _map));
 					}

@@ -136,7 +136,6 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static bool HasKey(string _key) { return Values.ContainsKey(_key); }
 		public static void SetInt(string _key, int _value) { Set(_key, _value); }
 		public static void SetString(string _key, string _value) { Set(_key, _value); }
 
@@ -215,7 +214,7 @@ namespace UnityEngine
 
 		public string text { get; private set; }
 		public string error { get; private set; }
-		public string url { get; private set; }
+		readonly string url_;
 		public bool isDone { get { return task_.IsCompleted; } }
 
 		public WWW(string _url, WWWForm _form)
@@ -224,7 +223,7 @@ namespace UnityEngine
 			Uri requested = new Uri(_url);
 			target.Path = requested.AbsolutePath;
 			target.Query = requested.Query.TrimStart('?');
-			url = target.Uri.ToString();
+			url_ = target.Uri.ToString();
 			task_ = Request(_form);
 		}
 
@@ -232,7 +231,7 @@ namespace UnityEngine
 		{
 			try
 			{
-				HttpResponseMessage response = _form == null ? await client_.GetAsync(url) : await client_.PostAsync(url, new FormUrlEncodedContent(_form.fields_));
+				HttpResponseMessage response = _form == null ? await client_.GetAsync(url_) : await client_.PostAsync(url_, new FormUrlEncodedContent(_form.fields_));
 				text = await response.Content.ReadAsStringAsync();
 				if (!response.IsSuccessStatusCode)
 				{

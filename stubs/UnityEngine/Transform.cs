@@ -53,13 +53,6 @@ namespace UnityEngine
 			set { SetParent(value); }
 		}
 
-		public int childCount { get { return children_.Count; } }
-
-		public Transform GetChild(int _index)
-		{
-			return children_[_index];
-		}
-
 		public Vector3 TransformPoint(Vector3 _point)
 		{
 			return position + rotation * Vector3.Scale(lossyScale, _point);
