@@ -95,19 +95,17 @@ public class Scene
 		}
 
 		gameOptimization_ = Make("GameOptimization", root_.transform).AddComponent<GameOptimization>();
+		// An optimize level changes the tiles' prefabs, not the tube's patterns.
+		string[][] patterns = new string[][]
+		{
+			new string[] { "################", "cccccccccccccccc", "################" },
+			new string[] { "################", "################", "################", "################" },
+			new string[] { "################", "..##..##..##..##", "################", "##XX##XX##XX##XX", "################" },
+		};
 		gameOptimization_.gameTerrainConfigs_ = new GameTerrainConfig[]
 		{
-			CreateTerrainConfig("Level0", GameTerrainConfig.CollectableType.ALL, 0, new string[][]
-			{
-				new string[] { "################", "cccccccccccccccc", "################" },
-				new string[] { "################", "################", "################", "################" },
-				new string[] { "################", "..##..##..##..##", "################", "##XX##XX##XX##XX", "################" },
-			}),
-			CreateTerrainConfig("Level1", GameTerrainConfig.CollectableType.FIRST_RING, 10, new string[][]
-			{
-				new string[] { "################", "################", "cccccccccccccccc", "################" },
-				new string[] { "################", "XX##XX##XX##XX##", "##XX##XX##XX##XX", "################" },
-			}),
+			CreateTerrainConfig(0, GameTerrainConfig.CollectableType.ALL, 0, patterns),
+			CreateTerrainConfig(1, GameTerrainConfig.CollectableType.FIRST_RING, 10, patterns),
 		};
 
 		CreateMenus(gameRace);
@@ -152,9 +150,10 @@ public class Scene
 		return death;
 	}
 
-	GameTerrainConfig CreateTerrainConfig(string _name, GameTerrainConfig.CollectableType _collectableType, int _firstCollectableDistance, string[][] _types)
+	GameTerrainConfig CreateTerrainConfig(int _level, GameTerrainConfig.CollectableType _collectableType, int _firstCollectableDistance, string[][] _types)
 	{
-		GameTerrainConfig config = Make(_name, gameOptimization_.transform).AddComponent<GameTerrainConfig>();
+		string name = "Level" + _level;
+		GameTerrainConfig config = Make(name, gameOptimization_.transform).AddComponent<GameTerrainConfig>();
 		config.collectableType_ = _collectableType;
 		config.firstCollectableDistance_ = _firstCollectableDistance;
 		config.nextCollectableDistance_ = 30;
@@ -163,9 +162,9 @@ public class Scene
 		{
 			config.terrainTypes_[i] = new GameTerrainConfig.TerrainType { lines_ = _types[i], hasCollectables_ = string.Join("", _types[i]).Contains("c") };
 		}
-		config.rockPrefab_ = TilePrefab("Rock", GameTerrainElement.ElementType.ROCK, 0);
-		config.holePrefab_ = TilePrefab("Hole", GameTerrainElement.ElementType.EMPTY, 1);
-		config.enemyPrefab_ = TilePrefab("Enemy", GameTerrainElement.ElementType.ENEMY, 2);
+		config.rockPrefab_ = TilePrefab(name + "Rock", GameTerrainElement.ElementType.ROCK, 3 * _level);
+		config.holePrefab_ = TilePrefab(name + "Hole", GameTerrainElement.ElementType.EMPTY, 3 * _level + 1);
+		config.enemyPrefab_ = TilePrefab(name + "Enemy", GameTerrainElement.ElementType.ENEMY, 3 * _level + 2);
 
 		GameObject collect = Prefab("CollectEffect");
 		GameCubeCollect gameCubeCollect = collect.AddComponent<GameCubeCollect>();

@@ -31,12 +31,12 @@ public abstract class SceneTest : IDisposable
 	}
 
 	/// <summary>
-	/// Destroys the scene and starts the game again on the same saved data.
+	/// Destroys the scene and starts the game again on the same saved data; _setUp as in Start.
 	/// </summary>
-	protected Scene Restart()
+	protected Scene Restart(Action<Scene> _setUp = null)
 	{
 		EngineHost.DestroyAll();
-		return Start();
+		return Start(_setUp);
 	}
 
 	protected static bool Logged(string _text)

@@ -274,8 +274,27 @@ public class ServicesTests : SceneTest
 		Assert.True(GameSave.IsAdFree());
 		scene_.Click("DeveloperModeMenu.ResetAdFree");
 		Assert.False(GameSave.IsAdFree());
+		// The optimize level in the main menu, at the next start and during a run: the tube goes on with its tiles.
 		scene_.Click("DeveloperModeMenu.ForceOptimizeLevel", 1);
 		Assert.Same(scene_.gameOptimization_.gameTerrainConfigs_[1], scene_.gameTerrain_.gameTerrainConfig_);
+		scene_.gameCube_.SetGodMode(true);
+		scene_.Tap(360, 640);
+		scene_.Wait(3f);
+		AssertRingAheadHoldsTilesOf("Level1");
+		Restart(_scene => _scene.developerModeMenu_.isDeveloperMode_ = true);
+		AssertRingAheadHoldsTilesOf("Level1");
+		scene_.gameCube_.SetGodMode(true);
+		scene_.Tap(360, 640);
+		scene_.Wait(2f);
+		scene_.Click("DeveloperModeMenu.ForceOptimizeLevel", 0);
+		scene_.Wait(3f);
+		AssertRingAheadHoldsTilesOf("Level0");
+	}
+
+	void AssertRingAheadHoldsTilesOf(string _level)
+	{
+		GameTerrain.TerrainRingElement ring = scene_.gameTerrain_.GetTerrainRingElement(scene_.gameCube_.ringPosition_ + 34);
+		Assert.All(ring.gameTerrainElements_, _tile => Assert.StartsWith(_level, _tile.name));
 	}
 
 	//*******************************************************************************************

@@ -19,10 +19,12 @@ namespace CubeTube
 		}
 
 		//*******************************************************************************************
-		// Give the race's terrain the config of the current level.
+		// Give the race's terrain the config of the current level, initialized.
 		public static void Initialization()
 		{
-			MenuFlow.Instance.gameRace_.gameTerrain_.gameTerrainConfig_ = instance_.gameTerrainConfigs_[PlayerPrefs.GetInt(OPTIMIZE_LEVEL_KEY, 0)];
+			GameTerrainConfig gameTerrainConfig = instance_.gameTerrainConfigs_[PlayerPrefs.GetInt(OPTIMIZE_LEVEL_KEY, 0)];
+			gameTerrainConfig.Initialize();
+			MenuFlow.Instance.gameRace_.gameTerrain_.gameTerrainConfig_ = gameTerrainConfig;
 		}
 
 		//*******************************************************************************************
