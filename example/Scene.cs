@@ -402,7 +402,7 @@ public class Scene
 		state.AppendLine("coins: " + GameSave.GetCoins() + "  best score: " + GameSave.GetBestScore() + "  sound: " + (GameSave.IsSoundOn() ? "on" : "off") + "  ad free: " + GameSave.IsAdFree());
 		state.AppendLine("cube: " + CubeState() + (GameCube.IsGamePaused() ? " (paused)" : "") + "  distance: " + gameCube_.distance_.ToString("F1", CultureInfo.InvariantCulture) + "  ring: " + gameCube_.ringPosition_ + "  angle: " + gameCube_.positionInRing_.x.ToString("F0", CultureInfo.InvariantCulture));
 		int skinId = mainMenu_.GetCurrentActiveSkinId();
-		GameCubeSkinConfig.CubeSkin skin = gameCube_.gameCubeSkinConfig_.skins[Math.Max(skinId, 0)];
+		GameCubeSkinConfig.CubeSkin skin = gameCube_.gameCubeSkinConfig_.skins[Math.Max(gameCube_.gameCubeSkinConfig_.GetSkinNumber(skinId), 0)];
 		state.AppendLine("selected skin: " + skinId + " (" + skin.costType_ + ", value " + skin.value_ + ", uses " + skin.useAmount_ + ")");
 		foreach (Text text in root_.GetComponentsInChildren<Text>())
 		{

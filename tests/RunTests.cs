@@ -337,6 +337,24 @@ public class RunTests : SceneTest
 		int uses = scene_.gameCube_.gameCubeSkinConfig_.skins[skin].value_;
 		Assert.Equal(uses, GameSave.GetSkinUseNumber(skin));
 		Assert.Contains("selected skin: " + skin + " (" + (skin == 3 ? "RENT_IN_SUMMARY" : "RENT") + ", value " + uses + ", uses " + uses + ")", scene_.State());
+
+		// Skin ids that differ from the skins' places in the config: the rental is saved and selected by id.
+		Restart(_scene =>
+		{
+			for (int i = 0; i < _scene.mainMenu_.cubeSkinConfig_.Count; i++)
+			{
+				_scene.gameCube_.gameCubeSkinConfig_.skins[i].id_ = 10 + i;
+				_scene.mainMenu_.cubeSkinConfig_[i] = new MainMenu.MenuCubeSkinConfig { skinId_ = 10 + i };
+			}
+		});
+		skin = RunToSummary().activeSkinId_;
+		scene_.Click("SummaryMenu.RentSkinButton");
+		scene_.Wait(2f);
+		Assert.True(Logged("MenuFlow EventMainMenuUnlockSkin " + (10 + skin)));
+		Assert.Equal(scene_.gameCube_.gameCubeSkinConfig_.skins[skin].value_, GameSave.GetSkinUseNumber(10 + skin));
+		Assert.Contains("selected skin: " + (10 + skin), scene_.State());
+		StartRun();
+		Assert.Equal(10 + skin, GameSave.GetActiveSkinId());
 	}
 
 	//*******************************************************************************************

@@ -169,7 +169,7 @@ namespace CubeTube {
 
       // animator doesn't allow hash requests outside scripts
       int crossfadeStartTimeHash    = Animator.StringToHash("CrossFadeStartTime");
-      int crossfadeTurnTimeHash     = Animator.StringToHash("CrossFadeStartTime");
+      int crossfadeTurnTimeHash     = Animator.StringToHash("CrossFadeTurnTime");
 
       if (animator_ != null) {
         animatorCrossFadeStartTime_ = animator_.GetFloat(crossfadeStartTimeHash);

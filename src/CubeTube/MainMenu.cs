@@ -305,7 +305,7 @@ namespace CubeTube
 				currentActiveSkin_ = 0;
 			}
 			// An out-of-range index falls back to 0, so activeCubeSkinConfig_ must not be empty.
-			currentActiveSkinId_ = gameRace_.gameCube_.gameCubeSkinConfig_.GetSkinNumber(activeCubeSkinConfig_[currentActiveSkin_].skinId_);
+			currentActiveSkinId_ = activeCubeSkinConfig_[currentActiveSkin_].skinId_;
 		}
 
 		public void ShowMenu()
@@ -392,7 +392,7 @@ namespace CubeTube
 
 		void TryShowWebView()
 		{
-			if (isMenuActive() == true)
+			if (isMenuActive() == true && GameSave.IsAdFree() == false)
 			{
 				if (MassWebView.ShowWebView(
 					() => { DisableMenu(); },
@@ -608,11 +608,11 @@ namespace CubeTube
 		{
 			startWithUnlock_ = true;
 			GameCubeSkinConfig cubeSkinConfig = gameRace_.gameCube_.gameCubeSkinConfig_;
-			GameCubeSkinConfig.SkinCostType costType = cubeSkinConfig.skins[_activeSkinId].costType_;
+			GameCubeSkinConfig.SkinCostType costType = cubeSkinConfig.skins[cubeSkinConfig.GetSkinNumber(_activeSkinId)].costType_;
 			switch (costType)
 			{
 			// Moves the skin being unlocked so it sits right after the previously used skin in the
-			// carousel order. Here skins is indexed directly by _activeSkinId.
+			// carousel order.
 			case GameCubeSkinConfig.SkinCostType.RENT_IN_SUMMARY:
 				MenuCubeSkinConfig menuCubeSkinConfig;
 				menuCubeSkinConfig.skinId_ = -1;
@@ -741,7 +741,7 @@ namespace CubeTube
 					// of 10 gives about 266.7.
 					menuStartAcceleration_.z = 40.0f * gameRace_.gameCube_.speedForward_ / menuStartTime_;
 					gameRace_.gameCube_.defaultSkinId_ = gameRace_.gameCube_.gameCubeSkinConfig_.GetSkinNumber(activeCubeSkinConfig_[currentActiveSkin_].skinId_);
-					GameSave.SetActiveSkinId(gameRace_.gameCube_.defaultSkinId_);
+					GameSave.SetActiveSkinId(activeCubeSkinConfig_[currentActiveSkin_].skinId_);
 					// The menu cube's position is read before the skin is copied to the game cube,
 					// so the run starts where the chosen cube stands.
 					Vector3 startPosition = cubeSkins_[currentActiveSkin_].gameObject_.transform.position;

@@ -548,14 +548,14 @@ public class SummaryMenu : MonoBehaviour
 				// -1 marks the skin as owned for good, which also keeps it out of both offer
 				// lists.
 				skin.useAmount_ = -1;
-				GameSave.SetSkinUseNumber(activeSkinId_, skin.useAmount_);
+				GameSave.SetSkinUseNumber(skin.id_, skin.useAmount_);
 				GameSave.RemoveCoins(price);
 
 
 				int lastSkinId = MenuFlow.Instance.mainMenu_.GetCurrentActiveSkinId();
-				MenuFlow.Instance.mainMenu_.SetCurrentActiveSkinId(activeSkinId_);
-				GameSave.SetActiveSkinId(activeSkinId_);
-				MenuFlow.Instance.mainMenu_.StartWithUnlock(lastSkinId, activeSkinId_);
+				MenuFlow.Instance.mainMenu_.SetCurrentActiveSkinId(skin.id_);
+				GameSave.SetActiveSkinId(skin.id_);
+				MenuFlow.Instance.mainMenu_.StartWithUnlock(lastSkinId, skin.id_);
 			}
 			break;
 
@@ -573,10 +573,10 @@ public class SummaryMenu : MonoBehaviour
 
 
 				int lastSkinId = MenuFlow.Instance.mainMenu_.GetCurrentActiveSkinId();
-				GameSave.SetSkinUseNumber(activeSkinId_, skin.useAmount_);
-				MenuFlow.Instance.mainMenu_.SetCurrentActiveSkinId(activeSkinId_);
-				GameSave.SetActiveSkinId(activeSkinId_);
-				MenuFlow.Instance.mainMenu_.StartWithUnlock(lastSkinId, activeSkinId_);
+				GameSave.SetSkinUseNumber(skin.id_, skin.useAmount_);
+				MenuFlow.Instance.mainMenu_.SetCurrentActiveSkinId(skin.id_);
+				GameSave.SetActiveSkinId(skin.id_);
+				MenuFlow.Instance.mainMenu_.StartWithUnlock(lastSkinId, skin.id_);
 			}
 			break;
 		}
