@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The main menu (GAPS section 6, jobs 1-3, 10-12, 16). Skins: index = id; 0 FREE, 1 BUY (50 coins),
+/// The main menu. Skins: index = id; 0 FREE, 1 BUY (50 coins),
 /// 2 RENT_IN_MENU (3 runs), 3 RENT_IN_SUMMARY (2 runs), 4 RENT (5 runs).
 /// </summary>
 public class MainMenuTests : SceneTest
@@ -58,7 +58,7 @@ public class MainMenuTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 1: launch
+	// Launch
 
 	[Fact]
 	public void LaunchSelectsSavedSkinWithItsButtons()
@@ -97,7 +97,7 @@ public class MainMenuTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 2: carousel
+	// Carousel
 
 	[Fact]
 	public void SwipesMoveCarouselOneSkinEachWay()
@@ -150,7 +150,7 @@ public class MainMenuTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 3: a tap starts a run
+	// A tap starts a run
 
 	[Fact]
 	public void TapStartsRunSpendingOneRentedRun()
@@ -201,7 +201,7 @@ public class MainMenuTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 10: buy a skin for coins
+	// Buy a skin for coins
 
 	[Fact]
 	public void TapBuysSkinForCoins()
@@ -251,7 +251,7 @@ public class MainMenuTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 11: rent a skin by a rewarded ad
+	// Rent a skin by a rewarded ad
 
 	[Fact]
 	public void TapRentsSkinByRewardedAd()
@@ -291,7 +291,7 @@ public class MainMenuTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 12: sound on and off
+	// Sound on and off
 
 	[Fact]
 	public void SoundButtonFlipsSettingAndSurvivesRestart()
@@ -317,7 +317,7 @@ public class MainMenuTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 16: back key
+	// Back key
 
 	[Fact]
 	public void BackKeyOpensQuitDialog()

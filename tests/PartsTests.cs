@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 21 and 22: parts no scene uses, the half-tube camera and Vector2Extensions.
+/// Parts no scene uses, the half-tube camera and Vector2Extensions.
 /// </summary>
 public class PartsTests
 {

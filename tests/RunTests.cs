@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The run (jobs 4, 5, 6, 18) and its summary (jobs 7, 8, 9), started by a tap in the main menu.
+/// The run and its summary, started by a tap in the main menu.
 /// </summary>
 public class RunTests : SceneTest
 {
@@ -68,7 +68,7 @@ public class RunTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 4: the run
+	// The run
 
 	[Fact]
 	public void RunBuildsTubeAheadRecyclesBehindAndCameraAndTrailFollow()
@@ -162,7 +162,7 @@ public class RunTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 5: coins
+	// Coins
 
 	[Fact]
 	public void TouchedCoinAddsItsAmountHidesAndPlaysCollectEffectThatReturnsToPool()
@@ -187,7 +187,7 @@ public class RunTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 6: death
+	// Death
 
 	[Fact]
 	public void HoleMakesCubeFallAndRunEndsAfterFallAnimation()
@@ -237,7 +237,7 @@ public class RunTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 7: summary
+	// Summary
 
 	[Fact]
 	public void SummaryShowsScoreNewBestShareTextEventAndRentOfferAndBackKeyLeads()
@@ -296,7 +296,7 @@ public class RunTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 8: buy or rent the offered skin
+	// Buy or rent the offered skin
 
 	[Fact]
 	public void BuyingOfferedSaleSkinUnlocksItInMainMenu()
@@ -358,7 +358,7 @@ public class RunTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 9: share
+	// Share
 
 	[Fact]
 	public void ShareButtonSharesScoreTextWithSavedScreenshot()
@@ -371,7 +371,7 @@ public class RunTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// Job 18: pause on focus
+	// Pause on focus
 
 	[Fact]
 	public void FocusDuringRunPausesCubeInputAndCoinsUntilResume()

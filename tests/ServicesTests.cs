@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 13-15, 17, 19 and 20: ad-free purchase, restore, leaderboard and rate-us, the web view ad,
+/// Ad-free purchase, restore, leaderboard and rate-us, the web view ad,
 /// the developer menu and the server config.
 /// </summary>
 public class ServicesTests : SceneTest
@@ -81,7 +81,7 @@ public class ServicesTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// 13. Ad-free purchase
+	// Ad-free purchase
 
 	[Fact]
 	public void UnpaidAdFreeBringsTheMenuBack()
@@ -134,7 +134,7 @@ public class ServicesTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// 14. Restore purchases
+	// Restore purchases
 
 	[Fact]
 	public void RestoreWithNothingBoughtBringsTheMenuBack()
@@ -179,7 +179,7 @@ public class ServicesTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// 15. Leaderboard and rate-us
+	// Leaderboard and rate-us
 
 	[Fact]
 	public void LeaderboardErrorNamesThePlatformAndRateUsOpensTheStore()
@@ -197,7 +197,7 @@ public class ServicesTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// 17. Web view ad
+	// Web view ad
 
 	[Fact]
 	public void WebViewAdShowsWhenTheMainMenuComesBack()
@@ -227,7 +227,7 @@ public class ServicesTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// 19. Developer menu
+	// Developer menu
 
 	[Fact]
 	public void FourCornerTapsOpenAndCloseTheDeveloperMenu()
@@ -298,7 +298,7 @@ public class ServicesTests : SceneTest
 	}
 
 	//*******************************************************************************************
-	// 20. Server config
+	// Server config
 
 	[Fact]
 	public void SummaryFetchesTheServerConfig()
