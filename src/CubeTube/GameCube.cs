@@ -188,8 +188,8 @@ namespace CubeTube {
       positionInRing_.x         = 0;
 
       float terrainPosZ         = gameTerrain_.startPosition_;
-      ringPosition_             = (int) ((terrainPosZ + _startPosition.z ) / 4.0f);
-      positionInRing_.z         = terrainPosZ + _startPosition.z - ringPosition_ * 4.0f;
+      ringPosition_             = (int) ((terrainPosZ + _startPosition.z ) / GameTerrain.TERRAIN_WIDTH);
+      positionInRing_.z         = terrainPosZ + _startPosition.z - ringPosition_ * GameTerrain.TERRAIN_WIDTH;
       positionInRing_.x         = _startPosition.x;
       positionInRing_.y         = _startPosition.y;
 

@@ -737,9 +737,9 @@ namespace CubeTube
 					// Spends one use of a rented skin before the run starts.
 					EventStartGameWithSkin(currentActiveSkin_);
 					menuStartAcceleration_ = Vector3.zero;
-					// The z acceleration is 40 * speedForward_ / 1.5. For example, a speedForward_
+					// The z acceleration is FORWARD_SPEED * speedForward_ / menuStartTime_. For example, a speedForward_
 					// of 10 gives about 266.7.
-					menuStartAcceleration_.z = 40.0f * gameRace_.gameCube_.speedForward_ / menuStartTime_;
+					menuStartAcceleration_.z = GameCube.FORWARD_SPEED * gameRace_.gameCube_.speedForward_ / menuStartTime_;
 					gameRace_.gameCube_.defaultSkinId_ = gameRace_.gameCube_.gameCubeSkinConfig_.GetSkinNumber(activeCubeSkinConfig_[currentActiveSkin_].skinId_);
 					GameSave.SetActiveSkinId(activeCubeSkinConfig_[currentActiveSkin_].skinId_);
 					// The menu cube's position is read before the skin is copied to the game cube,

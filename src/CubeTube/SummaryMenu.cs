@@ -83,7 +83,7 @@ public class SummaryMenu : MonoBehaviour
 		string shareText =  MassText.Text("ShareScoreText");
 		shareText = shareText.Replace("$Score$", score);
 		MenuFlow.Instance.summaryText_.text = shareText;
-		MassPackShare.AddHudToScreenshotAndSaveToDisc(MenuFlow.Instance.summaryCamera_, "KubeRush.jpg");
+		MassPackShare.AddHudToScreenshotAndSaveToDisc(MenuFlow.Instance.summaryCamera_, MassGameCustom.GAME_SCREENSHOT_NAME);
 
 		// A score equal to the best, including a tied best, shows the new-best marker.
 		MassUtils.SetActive(newBestScore_, _score == _scoreMax);
@@ -182,7 +182,7 @@ public class SummaryMenu : MonoBehaviour
 		shareText = MassText.Text("ShareTextAndroid");
 		shareText = shareText.Replace("$Score$", score);
 
-		bool success = MassPackShare.ShareImage(shareText, "KubeRush.jpg");
+		bool success = MassPackShare.ShareImage(shareText, MassGameCustom.GAME_SCREENSHOT_NAME);
 		if(success == true)
 		{
 			MassGameCustomActions.EventShare();
