@@ -114,7 +114,7 @@ public class PageSwipeController : MonoBehaviour
 			return;
 		}
 
-		bool toDo = false;
+		bool touchHandled = false;
 
 		// Only one touch is handled per frame; each branch breaks after acting on the first
 		// matching finger.
@@ -142,7 +142,7 @@ public class PageSwipeController : MonoBehaviour
 						swipeSpeed_[j] = Vector3.zero;
 					}
 					EventStartMove(lastTouchPosition_);
-					toDo = true;
+					touchHandled = true;
 				    break;
 				}
 			}
@@ -195,7 +195,7 @@ public class PageSwipeController : MonoBehaviour
 						// Next movement calculate based on the last.
 						previousTouchPosition_ = lastTouchPosition_;
 
-						toDo = true;
+						touchHandled = true;
 						break;
 					}
 					else if (tempTouch.phase == TouchPhase.Ended || tempTouch.phase == TouchPhase.Canceled)
@@ -221,7 +221,7 @@ public class PageSwipeController : MonoBehaviour
 						// End move is reported even when the swipe was too slow to fire the swipe
 						// event.
 						EventEndMove(lastTouchPosition_);
-						toDo = true;
+						touchHandled = true;
 						break;
 					}
 				}
@@ -229,7 +229,7 @@ public class PageSwipeController : MonoBehaviour
 		}
 
 		// If nothing has been done, it seems this frame, we don't have control swipe on going.
-		if (!toDo)
+		if (!touchHandled)
 		{
 			// If the tracked finger vanished without an Ended phase, the swipe is dropped silently
 			// with no swipe or end event.
